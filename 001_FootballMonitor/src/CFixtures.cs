@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Net;
 using System.Windows.Forms;
+using FootballMonitorService;
 
 namespace FootballMonitor
 {
@@ -24,7 +25,7 @@ namespace FootballMonitor
 
 		public CFixtures(CCompetition comp)
 		{
-			path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			this.comp=comp;
 			// The file is overwritten and stays open until parsing ends. AutoFlush keeps lines
 			// that were written even if a later row fails.

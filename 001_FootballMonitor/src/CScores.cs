@@ -7,6 +7,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using FootballMonitorService;
 
 namespace FootballMonitor
 {
@@ -128,7 +129,7 @@ namespace FootballMonitor
 			BuildWatchMatches();
 			CalculateHeight();
 
-			img=new System.Drawing.Bitmap(settings.path+"\\"+settings.backgroundimage);
+			img=new System.Drawing.Bitmap(Path.Combine(settings.path,settings.backgroundimage));
 
 			Invalidate();
 		}

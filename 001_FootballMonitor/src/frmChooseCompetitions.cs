@@ -5,8 +5,8 @@ using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Controls;
-using Controls.Windows.Forms;
+using FootballMonitor.Controls;
+using FootballMonitor.Controls.Windows.Forms;
 
 namespace FootballMonitor
 {
@@ -56,11 +56,11 @@ namespace FootballMonitor
 			InitializeComponent();
 
 			settings = set;	
-			// CodeBase gives the assembly's location, and the list files and background image are
+			// Location gives the assembly's location, and the list files and background image are
 			// read from that same folder.
-			this.path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			this.path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-			PBImage1.Image = new System.Drawing.Bitmap(path + "\\" + settings.backgroundimage);
+			PBImage1.Image = new System.Drawing.Bitmap(Path.Combine(path, settings.backgroundimage));
 			this.PBImage1.Size = new System.Drawing.Size(this.PBImage1.Image.Width, this.PBImage1.Image.Height);
 
 			this.texts = texts;		

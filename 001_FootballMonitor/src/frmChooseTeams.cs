@@ -394,9 +394,9 @@ namespace FootballMonitor
         private void frmChooseTeams_Load(object sender, System.EventArgs e)
         {
             Application.DoEvents();
-            // CodeBase gives the directory of the executable, and teams.txt and test.txt are
+            // Location gives the directory of the executable, and teams.txt and test.txt are
             // looked for there.
-            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             StreamReader fin;
             string line;

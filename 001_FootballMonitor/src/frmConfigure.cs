@@ -157,7 +157,7 @@ namespace FootballMonitor
         #region loading and buttons
         private void frmConfigure_Load(object sender, System.EventArgs e)
         {
-            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             // The checkbox only reflects whether the shortcut already exists; it changes nothing
             // on disk until Save is pressed.

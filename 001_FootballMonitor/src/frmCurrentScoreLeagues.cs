@@ -8,6 +8,7 @@ namespace FootballMonitor
     using System.Net;
     using System.Reflection;
     using System.Windows.Forms;
+    using FootballMonitorService;
 
     public class frmCurrentScoreLeagues : Form
     {
@@ -30,7 +31,7 @@ namespace FootballMonitor
             this.InitializeComponent();
             this.upwindow = upwindow;
             this.url = url;
-            this.path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            this.path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             this.LoadWebsiteData();
             this.DrawMatches();

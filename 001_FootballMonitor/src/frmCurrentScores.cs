@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Net;
 
 using System.Collections;
+using FootballMonitorService;
 
 namespace FootballMonitor
 {
@@ -49,7 +50,7 @@ namespace FootballMonitor
             matches = match;
             usefile = usefil;
 
-            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             LoadSettings();
             DrawMatches();
@@ -178,7 +179,7 @@ namespace FootballMonitor
                             pnlLeagues.Controls.Add(awayscore);
                             x += 23;
                             // match details
-                            OpenNETCF.Windows.Forms.ButtonEx detail = new OpenNETCF.Windows.Forms.ButtonEx();
+                            Controls.Windows.Forms.ButtonEx detail = new Controls.Windows.Forms.ButtonEx();
                             detail.Location = new System.Drawing.Point(x, y);
                             detail.Size = new System.Drawing.Size(12, height);
                             detail.Font = new System.Drawing.Font(away.Font.Name, 7, FontStyle.Regular);
@@ -628,7 +629,7 @@ namespace FootballMonitor
             // show user wait cursor
             Cursor.Current = Cursors.WaitCursor;
 
-            string ss = (string)((OpenNETCF.Windows.Forms.ButtonEx)sender).Tag;
+            string ss = (string)((Controls.Windows.Forms.ButtonEx)sender).Tag;
 
             frmDetails frm = new frmDetails(this, ss);
             frm.ShowDialog();

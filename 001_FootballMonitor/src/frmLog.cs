@@ -73,7 +73,7 @@ namespace FootballMonitor
 		{
 			// Local Variables
 			string permpath;
-			permpath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			permpath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
 			// The log is read from servicelog.bak in the application folder. When that file is
 			// missing, "No log" is shown.

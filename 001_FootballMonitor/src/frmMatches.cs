@@ -4,7 +4,8 @@ using System.Collections;
 using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
-using Controls;
+using FootballMonitor.Controls;
+using FootballMonitorService;
 
 namespace FootballMonitor
 {
@@ -27,7 +28,7 @@ namespace FootballMonitor
 			scores.drawcompetition = false;
 			scores.drawdates = true;
 
-			path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			this.settings = settings;
 			this.comp = comp;
 			this.texts = texts;

@@ -36,7 +36,7 @@ namespace FootballMonitor
 			MIRefresh.Text=this.texts.GetText(36);
 			btnFixtures.Text=this.texts.GetText(73);
 
-			path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			txtLeague.SetTexts(this.settings,this.texts);
 
 			this.comp=comp;

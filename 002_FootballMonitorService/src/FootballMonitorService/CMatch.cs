@@ -1,3 +1,5 @@
+using System;
+
 namespace FootballMonitorService
 {
     /// <summary>
@@ -29,6 +31,9 @@ namespace FootballMonitorService
         /// </summary>
         public string homedetails;
         public string awaydetails;
+        public DateTime date;
+        public bool tomorrow;
+        public string originaltime;
 
         /// <summary>
         /// The match class constructor
@@ -54,6 +59,24 @@ namespace FootballMonitorService
             this.found = true;
             this.postponed = postp;
             this.scorelink = link;
+        }
+
+        /// <summary>
+        /// A fixture: the day and kick-off time of the match, with no live state or scorecard link
+        /// </summary>
+        public CMatch(DateTime date, string comp, string hteam, string ateam, int hscore, int ascore)
+        {
+            this.date = date.Date;
+            this.tomorrow = (this.date == DateTime.Today.AddDays(1));
+            this.originaltime = date.Hour + ":" + date.Minute.ToString("00");
+            this.time = this.originaltime;
+            this.competition = comp;
+            this.hometeam = hteam;
+            this.awayteam = ateam;
+            this.homescore = hscore;
+            this.awayscore = ascore;
+            this.found = true;
+            this.scorelink = "";
         }
     }
 }

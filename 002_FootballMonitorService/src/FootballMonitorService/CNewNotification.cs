@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Microsoft.WindowsCE.Forms;
 namespace FootballMonitorService
 {
     /// <summary>
