@@ -38,6 +38,7 @@ namespace FootballMonitor
 		private System.Windows.Forms.Button btnSelected;
 		private string path;
 		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MenuItem MIOK;
 		private System.Windows.Forms.Timer animationTimer;	
 		public ArrayList watchcompetitions;
 		public ArrayList watchteams;		
@@ -134,11 +135,15 @@ namespace FootballMonitor
             this.pnlLeagues = new System.Windows.Forms.Panel();
             this.scroll = new System.Windows.Forms.VScrollBar();
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
+            this.MIOK = new System.Windows.Forms.MenuItem();
             this.txtSearch = new System.Windows.Forms.TextBox();
             this.btnSearch = new System.Windows.Forms.Button();
             this.btnSelected = new System.Windows.Forms.Button();
             this.animationTimer = new System.Windows.Forms.Timer();
             this.PBImage1 = new System.Windows.Forms.PictureBox();
+            this.mainMenu1.MenuItems.Add(this.MIOK);
+            this.MIOK.Text = "OK";
+            this.MIOK.Click += new System.EventHandler(this.MIOK_Click);
             this.pnlLeagues.Controls.Add(this.txtSearch);
             this.pnlLeagues.Controls.Add(this.btnSearch);
             this.pnlLeagues.Controls.Add(this.btnSelected);
@@ -185,6 +190,11 @@ namespace FootballMonitor
             this.PBImage1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.frmChooseCompetitions_MouseUp);
             this.PBImage1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.frmChooseCompetitions_MouseMove);
 		}	
+
+		private void MIOK_Click(object sender, System.EventArgs e)
+		{
+			DialogResult = DialogResult.OK;
+		}
 
 		private void frmChooseTeams_Load(object sender, System.EventArgs e)
 		{

@@ -22,6 +22,7 @@ namespace FootballMonitor
 		private System.Windows.Forms.ColumnHeader columnHeader1;
 		private System.Windows.Forms.Button btnGetTeams;
 		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MenuItem MIOK;
         private ColumnHeader columnHeader2;
         private string path;
         /// <summary>
@@ -37,14 +38,11 @@ namespace FootballMonitor
         private bool usefile = false;
         private string mainurl = "http://m.flashscores.co.uk/soccer/";
 
-        /// <summary>
-        /// The usefile argument is not stored, so the field keeps its default of false and
-        /// downloads always go to the web.
-        /// </summary>
         public frmChooseTeams(ArrayList teams, bool usefile)
 		{
 			InitializeComponent();
             watchteams = teams;
+            this.usefile = usefile;
 		}
 
 		/// <summary>
@@ -274,6 +272,16 @@ namespace FootballMonitor
             this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
             this.btnGetTeams = new System.Windows.Forms.Button();
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
+            this.MIOK = new System.Windows.Forms.MenuItem();
+            // 
+            // mainMenu1
+            // 
+            this.mainMenu1.MenuItems.Add(this.MIOK);
+            // 
+            // MIOK
+            // 
+            this.MIOK.Text = "OK";
+            this.MIOK.Click += new System.EventHandler(this.MIOK_Click);
             // 
             // btnAdd
             // 
@@ -337,6 +345,11 @@ namespace FootballMonitor
 
 		}
 		#endregion
+
+		private void MIOK_Click(object sender, System.EventArgs e)
+		{
+			DialogResult = DialogResult.OK;
+		}
 
 		/// <summary>
 		/// Moves each checked item to the watching list; the foreach restarts after every removal

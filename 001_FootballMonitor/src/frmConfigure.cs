@@ -614,6 +614,7 @@ namespace FootballMonitor
         /// Receives the handles and ids from CreateProcess; its field order has to match the native
         /// structure.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         public class ProcessInfo
         {
             public IntPtr hProcess, hThread;

@@ -21,6 +21,7 @@ namespace FootballMonitor
 		private System.Windows.Forms.Label label1;
 		public System.Windows.Forms.ComboBox cmbLogLevel;
 		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MenuItem MIOK;
 		public System.Windows.Forms.ComboBox cmbFrequency;
 
 		public frmNotifications(bool ReminderOnDay, bool HalfTimePopup, bool PlaySound, int Frequency, int LogLevel)
@@ -60,7 +61,13 @@ namespace FootballMonitor
 			this.cmbLogLevel = new System.Windows.Forms.ComboBox();
 			this.label1 = new System.Windows.Forms.Label();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
+			this.MIOK = new System.Windows.Forms.MenuItem();
 
+			// mainMenu1
+			this.mainMenu1.MenuItems.Add(this.MIOK);
+			// MIOK
+			this.MIOK.Text = "OK";
+			this.MIOK.Click += new System.EventHandler(this.MIOK_Click);
 			// lbl
 			this.lbl.Location = new System.Drawing.Point(8, 8);
 			this.lbl.Size = new System.Drawing.Size(224, 20);
@@ -119,5 +126,9 @@ namespace FootballMonitor
 		}
 		#endregion
 
+		private void MIOK_Click(object sender, System.EventArgs e)
+		{
+			DialogResult = DialogResult.OK;
+		}
 	}
 }

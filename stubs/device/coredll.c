@@ -4,8 +4,10 @@
  * program makes (dllmap in FootballMonitor.exe.config points their names here), answered from
  * this machine: the X display's pointer, Mono programs started and ended, and /proc's processes.
  */
+#define _GNU_SOURCE
 #include <X11/Xlib.h>
 #include <ctype.h>
+#include <fcntl.h>
 #include <dirent.h>
 #include <signal.h>
 #include <stdint.h>
@@ -48,6 +50,7 @@ int CreateProcess(const char *image, const char *cmdline, void *pattr, void *tat
     DIR *d;
     struct dirent *entry;
     pid_t pid;
+    int started[2];
 
     snprintf(path, sizeof path, "%s", image);
     for (p = path; *p; p++)
@@ -68,22 +71,30 @@ int CreateProcess(const char *image, const char *cmdline, void *pattr, void *tat
     if (found[0] == 0)
         return 0;
 
-    pid = fork();
-    if (pid < 0)
+    /* the pipe closes when the program has started (or failed to) */
+    if (pipe2(started, O_CLOEXEC) != 0)
         return 0;
+    pid = fork();
     if (pid == 0)
     {
         setsid();
         if (fork() == 0)
         {
             for (int fd = 3; fd < 1024; fd++)
-                close(fd);
+                if (fd != started[1])
+                    close(fd);
             execlp("mono", "mono", found, (char *)NULL);
         }
         _exit(0);
     }
-    waitpid(pid, NULL, 0);
-    return 1;
+    close(started[1]);
+    if (pid > 0)
+    {
+        waitpid(pid, NULL, 0);
+        read(started[0], found, 1);
+    }
+    close(started[0]);
+    return pid > 0;
 }
 
 int CloseHandle(void *handle)
