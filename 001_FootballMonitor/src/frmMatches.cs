@@ -144,7 +144,7 @@ namespace FootballMonitor
 					}
 				}
 
-				if (!checkcache)
+				if (!checkcache || !File.Exists(filename))
 				{
 					CFixtures fixtures = new CFixtures(comp);
 					// Replaces the whole list rather than appending, so a refresh never mixes in
