@@ -50,6 +50,16 @@ namespace FootballMonitor.Controls.Windows.Forms
 			base.OnMouseUp(e);
 		}
 
+		/// <summary>
+		/// A click comes before the mouse up, and what it opens may take that mouse up.
+		/// </summary>
+		protected override void OnClick(System.EventArgs e)
+		{
+			pressed=false;
+			Invalidate();
+			base.OnClick(e);
+		}
+
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 		}
