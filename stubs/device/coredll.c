@@ -106,32 +106,38 @@ int CloseHandle(void *handle)
 typedef struct { int count, next; int pids[4096]; char names[4096][128]; } SNAPSHOT;
 static SNAPSHOT *snapshots[16];
 
-static int ProcessName(int pid, char *name)
+/* Reads /proc/<pid>/<what> into buf, ending in a NUL; returns its length, 0 when unreadable. */
+static size_t ProcFile(int pid, const char *what, char *buf, size_t size)
 {
-    char file[64], buf[4096], *arg, *base;
+    char file[64];
     FILE *f;
     size_t len;
 
-    snprintf(file, sizeof file, "/proc/%d/stat", pid);
+    snprintf(file, sizeof file, "/proc/%d/%s", pid, what);
     f = fopen(file, "r");
     if (f == NULL)
         return 0;
-    len = fread(buf, 1, sizeof buf - 1, f);
+    len = fread(buf, 1, size - 1, f);
     fclose(f);
     buf[len] = 0;
+    return len;
+}
+
+static int ProcessName(int pid, char *name)
+{
+    char buf[4096], *arg, *base;
+    size_t len;
+
+    if (ProcFile(pid, "stat", buf, sizeof buf) == 0)
+        return 0;
+    /* a zombie has ended */
     arg = strrchr(buf, ')');
     if (arg == NULL || arg[1] == 0 || arg[2] == 'Z')
         return 0;
 
-    snprintf(file, sizeof file, "/proc/%d/cmdline", pid);
-    f = fopen(file, "r");
-    if (f == NULL)
-        return 0;
-    len = fread(buf, 1, sizeof buf - 1, f);
-    fclose(f);
+    len = ProcFile(pid, "cmdline", buf, sizeof buf);
     if (len == 0)
         return 0;
-    buf[len] = 0;
 
     base = strrchr(buf, '/') ? strrchr(buf, '/') + 1 : buf;
     snprintf(name, 128, "%s", base);

@@ -33,7 +33,7 @@ public class OtherVersionTests
 
     static readonly CCompetition premier = new CCompetition("England:Premier League|1|england-premier-league");
 
-    // Shows the form until it has painted, and returns the message boxes it showed.
+    // Shows the form until it has painted; painting shows no message box.
     static void Show(Form form)
     {
         Ui.Start(DialogResult.OK);

@@ -13,6 +13,7 @@ public class ServiceTests
         List<string> updates = new List<string>();
         site.pages[Site.Today] = page;
         Ui.Start(DialogResult.OK);
+        // room for up to three popups in one poll
         for (int i = 0; i < 3; i++)
         {
             Ui.Then(f =>

@@ -229,7 +229,7 @@ namespace FootballMonitorService
             {
                 CMatch last = (CMatch)matches[i];
 
-                if (last.hometeam.Trim().ToUpper() == match.hometeam.Trim().ToUpper() && last.awayteam.Trim().ToUpper() == match.awayteam.Trim().ToUpper())
+                if (SameTeam(last.hometeam, match.hometeam) && SameTeam(last.awayteam, match.awayteam))
                 {
                     matches[i] = match;
 
@@ -254,11 +254,19 @@ namespace FootballMonitorService
         {
             foreach (string team in watchteams)
             {
-                if (match.hometeam.Trim().ToUpper() == team.Trim().ToUpper() || match.awayteam.Trim().ToUpper() == team.Trim().ToUpper())
+                if (SameTeam(match.hometeam, team) || SameTeam(match.awayteam, team))
                     return true;
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Teams are compared trimmed and without regard to case, as CScores does
+        /// </summary>
+        private static bool SameTeam(string a, string b)
+        {
+            return a.Trim().ToUpper() == b.Trim().ToUpper();
         }
 
         private void Notify(CMatch match)
