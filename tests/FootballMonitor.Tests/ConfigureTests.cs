@@ -107,23 +107,29 @@ public class ConfigureTests
     }
 
     [Fact]
-    public void StartServiceRunsTheServiceAndShutDownEndsIt()
+    public void StartServiceRunsTheServiceAndStopServiceEndsIt()
     {
         Ui.Write("config.txt", Ui.Config);
-        string status = null;
+        string started = null, stopped = null;
+        bool running = false;
         Ui.Start(DialogResult.Yes);
         Ui.Then(f =>
         {
-            Ui.Click(Ui.Get<Button>(f, "btnStartService"));
-            status = Ui.Get<Label>(f, "lblStatus").Text;
+            Button button = Ui.Get<Button>(f, "btnStartService");
+            Ui.Click(button);
+            started = Ui.Get<Label>(f, "lblStatus").Text + "|" + button.Text;
+            running = frmConfigure.IsProcessRunning("FootballMonitorService.exe");
+            Ui.Click(button);
+            stopped = Ui.Get<Label>(f, "lblStatus").Text + "|" + button.Text;
             f.Close();
         });
 
         new frmConfigure().ShowDialog();
 
-        Assert.Equal("Current Status = Running", status);
-        Assert.True(frmConfigure.IsProcessRunning("FootballMonitorService.exe"));
-        frmConfigure.ShutDownApp("FootballMonitorService.exe");
+        Assert.Equal("Current Status = Running|Stop Service", started);
+        Assert.True(running);
+        Assert.Equal(new[] { "Are you sure?" }, Ui.messages);
+        Assert.Equal("Current Status = Stopped|Start Service", stopped);
         Assert.False(frmConfigure.IsProcessRunning("FootballMonitorService.exe"));
     }
 }
