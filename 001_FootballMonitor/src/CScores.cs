@@ -754,6 +754,7 @@ namespace FootballMonitor
 					redraw=true;	
 					step++;
 				}
+				mousedown=false;
 
 				//if they haven't moved then count as select
 				if(Math.Abs(diffy)<5)

@@ -137,6 +137,25 @@ public class OtherVersionTests
         Assert.Equal("Brentford", Selected(scores, -1));
         Call(scores, "OnKeyDown", new KeyEventArgs(Keys.Down));
         Assert.Equal("Everton", Selected(scores, -1));
+
+        // a drag scrolls the list; after the release, a move with no press leaves it there
+        scores.Height = 40;
+        MoveTo(scores, 300);
+        Call(scores, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 300, 0));
+        MoveTo(scores, 280);
+        Call(scores, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 100, 280, 0));
+        Assert.Equal(-20, Ui.Get<int>(scores, "scrolloffset"));
+        MoveTo(scores, 260);
+        Assert.Equal(-20, Ui.Get<int>(scores, "scrolloffset"));
+    }
+
+    // The pointer moves on the display, where the device stand-in reads it; the animation tick
+    // between moves lets the control repaint.
+    static void MoveTo(CScores scores, int y)
+    {
+        Cursor.Position = new Point(100, y);
+        typeof(CScores).GetField("renderLockFlag", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scores, false);
+        Call(scores, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, y, 0));
     }
 
     static string[] Buttons(Form f)
