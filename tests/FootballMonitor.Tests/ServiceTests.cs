@@ -58,8 +58,9 @@ public class ServiceTests
         using (Site site = new Site())
         {
             CService service = new CService(Ui.folder);
-            string notstarted = Site.Scores("England:Premier League", Site.NotStarted("15:00", "Everton", "Arsenal"));
-            Assert.Equal(new[] { "England:Premier League|15:00|Everton|-1|Arsenal|-1" }, Poll(service, site, notstarted));
+            // no reminder for a postponed match, and none shows a score before kick-off
+            string notstarted = Site.Scores("England:Premier League", Site.NotStarted("15:00", "Everton", "Arsenal"), Site.Postponed("17:30", "Arsenal", "Fulham"));
+            Assert.Equal(new[] { "England:Premier League|15:00|Everton||Arsenal|" }, Poll(service, site, notstarted));
             Assert.Empty(Poll(service, site, notstarted));
             string halftime = Site.Scores("England:Premier League", Site.Played("HT", "Everton", "Arsenal", "0:0", "1"));
             Assert.Equal(new[] { "England:Premier League|HT|Everton|0|Arsenal|0" }, Poll(service, site, halftime));

@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Net;
 using System.Reflection;
-using System.Threading;
+using System.Windows.Forms;
 
 namespace FootballMonitorService
 {
@@ -33,12 +33,18 @@ namespace FootballMonitorService
         {
             CService service = new CService(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 
-            // Runs until the process is ended
-            while (true)
+            // Polls from the message loop, so a closed popup leaves the screen at once; runs until the process is ended
+            Timer timer = new Timer();
+            timer.Interval = 1;
+            timer.Tick += delegate
             {
+                timer.Enabled = false;
                 service.Poll();
-                Thread.Sleep(service.refreshfreq * 60000);
-            }
+                timer.Interval = service.refreshfreq * 60000;
+                timer.Enabled = true;
+            };
+            timer.Enabled = true;
+            Application.Run();
         }
 
         /// <summary>
@@ -246,7 +252,7 @@ namespace FootballMonitorService
             matches.Add(match);
 
             // a match of the day that has not started yet
-            if (showreminder && !match.live)
+            if (showreminder && !match.live && !match.postponed)
                 Notify(match);
         }
 

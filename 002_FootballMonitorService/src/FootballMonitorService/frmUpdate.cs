@@ -23,9 +23,9 @@ namespace FootballMonitorService
             lblCompetition.Text = comp;
             lblTime.Text = time;
             lblHomeTeam.Text = hometeam;
-            lblHomeScore.Text = homescore.ToString();
+            lblHomeScore.Text = homescore == -1 ? "" : homescore.ToString();
             lblAwayTeam.Text = awayteam;
-            lblAwayScore.Text = awayscore.ToString();
+            lblAwayScore.Text = awayscore == -1 ? "" : awayscore.ToString();
         }
 
         private void InitializeComponent()
