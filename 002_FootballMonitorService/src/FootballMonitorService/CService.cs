@@ -33,7 +33,8 @@ namespace FootballMonitorService
         {
             CService service = new CService(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 
-            // Polls from the message loop, so a closed popup leaves the screen at once; runs until the process is ended
+            // Polls from the message loop, so a closed popup leaves the screen at once;
+            // runs until the process is ended
             Timer timer = new Timer();
             timer.Interval = 1;
             timer.Tick += delegate
