@@ -65,6 +65,7 @@ namespace FootballMonitor
 		private Point originalpos=new Point(0,0);
 		private Point startoffset=new Point(0,0);
 		private Point offset=new Point(0,0);
+		private float ratio=1f;
 		private SolidBrush backColorBrush=new SolidBrush(Color.White);
 		private Pen linepen=new Pen(Color.White);
 		private SolidBrush textbrush=new SolidBrush(Color.Black);
@@ -150,14 +151,13 @@ namespace FootballMonitor
 				int newxoffset;
 				int newyoffset;
 				base.OnMouseMove (e);
-				if(dragging) 
+				if(dragging && data!=null) 
 				{
 					// When all rows fit, the vertical offset stays pinned at 0. Otherwise it is
 					// clamped to [0, content height - control height]. For example, 20 rows give
-					// 12+240=252 px of content; in a 200 px control the offset can reach 52. This
-					// runs in unscaled units, while OnPaint multiplies by the ratio. data must be
-					// non-null here, or the catch below shows the error.
-					if(titleheight+data.Count*rowheight<Height) 
+					// 12+240=252 px of content; in a 200 px control the offset can reach 52. The
+					// content is measured with the ratio of the last paint, as OnPaint draws it.
+					if((titleheight+data.Count*rowheight)*ratio<Height) 
 					{
 						newyoffset=0;
 					} 
@@ -170,14 +170,14 @@ namespace FootballMonitor
 						{
 							newyoffset=0;
 						}
-						if(newyoffset>(titleheight+(data.Count*rowheight)-Height)) 
+						if(newyoffset>(int)((titleheight+(data.Count*rowheight))*ratio-Height)) 
 						{
-							newyoffset=(titleheight+(data.Count*rowheight)-Height);
+							newyoffset=(int)((titleheight+(data.Count*rowheight))*ratio-Height);
 						}
 					}
 					
 					// The same clamp applies horizontally against the 234-unit table width.
-					if(columnposgoaldifference+columnwidthgoaldifference<Width) 
+					if((columnposgoaldifference+columnwidthgoaldifference)*ratio<Width) 
 					{
 						newxoffset = 0;
 					} 
@@ -188,9 +188,9 @@ namespace FootballMonitor
 						{
 							newxoffset=0;
 						}
-						if (newxoffset>(columnposgoaldifference+columnwidthgoaldifference-Width)) 
+						if (newxoffset>(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio-Width)) 
 						{
-							newxoffset=(columnposgoaldifference+columnwidthgoaldifference-Width);
+							newxoffset=(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio-Width);
 						}
 					}
 			
@@ -381,9 +381,9 @@ namespace FootballMonitor
 				{
 					int count;
 				
-					float ratio=1f;
+					ratio=1f;
 					// 128, 192 && 96
-					SizeF scale=((Form)Parent).AutoScaleDimensions;
+					SizeF scale=((Form)Parent).CurrentAutoScaleDimensions;
 					switch((int)scale.Width) 
 					{
 						case 128:

@@ -55,7 +55,7 @@ namespace FootballMonitor
 
 		/// <summary>
 		/// Heights and column positions are in 96 dpi units and are multiplied by the scale taken
-		/// from the parent form's AutoScaleDimensions.
+		/// from the parent form's CurrentAutoScaleDimensions.
 		/// </summary>
 		private const int competitionheight=20;
 		private const int matchheight=10;
@@ -110,6 +110,16 @@ namespace FootballMonitor
 			{
 				((System.Drawing.Image)bufferBitmap).Dispose();
 			}
+			if(bufferGraphics!=null)
+			{
+				bufferGraphics.Dispose();
+			}
+			if(disposing)
+			{
+				animationTimer.Dispose();
+				headerfont.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
 		/// <summary>
@@ -148,7 +158,7 @@ namespace FootballMonitor
 
 			// Parent must be a Form, otherwise the cast throws. Widths of 128 and 192 give scales
 			// of 1.39 and 2; any other width keeps 1.0.
-			SizeF current = ((Form)base.Parent).AutoScaleDimensions;
+			SizeF current = ((Form)base.Parent).CurrentAutoScaleDimensions;
 
             switch ((int)current.Width)
             {
@@ -191,6 +201,12 @@ namespace FootballMonitor
 				computer=match;
 			}
 			totalheight=ypos;
+			// A shorter list, or today's header near the end, keeps the offset within
+			// [Height - totalheight, 0].
+			if(scrolloffset<-totalheight+Height)
+			{
+				scrolloffset=Math.Min(0,-totalheight+Height);
+			}
 		}
 
 
@@ -372,7 +388,7 @@ namespace FootballMonitor
 
 			float scale=1.0f;
 			int ch,mh;
-            SizeF current = ((Form)base.Parent).AutoScaleDimensions;
+            SizeF current = ((Form)base.Parent).CurrentAutoScaleDimensions;
 
             switch ((int)current.Width)
             {
@@ -501,8 +517,8 @@ namespace FootballMonitor
 						Font f;
 						if(match.postponed)
 						{
-							// Postponed matches are struck through. This creates a new Font for
-							// each visible postponed row.
+							// Postponed matches are struck through, with a Font made for the row
+							// and disposed once it is drawn.
 							f=new System.Drawing.Font(Font.Name,Font.Size,System.Drawing.FontStyle.Strikeout);
 						}
 						else
@@ -528,6 +544,10 @@ namespace FootballMonitor
 						if(match.awayscore!=-1)
 						{
 							backBuffer.DrawString(match.awayscore.ToString(),f,textColorBrush,new Rectangle(asPixpos,ypos-1,asPixwidth,mh+2));
+						}
+						if(f!=Font)
+						{
+							f.Dispose();
 						}
 						ypos+=mh+8;
 
@@ -643,7 +663,7 @@ namespace FootballMonitor
 			float scale=1.0f;
 			int ch,mh;
 
-			SizeF current = ((Form)base.Parent).AutoScaleDimensions;
+			SizeF current = ((Form)base.Parent).CurrentAutoScaleDimensions;
 
 			switch((int)current.Width)
 			{

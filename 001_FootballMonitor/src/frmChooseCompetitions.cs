@@ -121,8 +121,8 @@ namespace FootballMonitor
 					PBImage1.Image = null;
 				}
 				// Dispose every dynamically created button, since each holds bitmaps created from
-				// embedded resources.
-				foreach (Control ctrl in this.pnlLeagues.Controls)
+				// embedded resources. A copy is walked, as each Dispose leaves the panel.
+				foreach (Control ctrl in new ArrayList(this.pnlLeagues.Controls))
 				{
 					ctrl.Dispose();
 				}         
@@ -281,9 +281,9 @@ namespace FootballMonitor
 		{			
 			int trigger = 0;
 			float scaling = 1;
-			// The scaling factor follows AutoScaleDimensions. Any DPI other than 96, 128 or 192
-			// keeps the factor at 1.
-			switch ((int) (this.AutoScaleDimensions.Width))
+			// The scaling factor follows the device's CurrentAutoScaleDimensions. Any DPI other
+			// than 96, 128 or 192 keeps the factor at 1.
+			switch ((int) (this.CurrentAutoScaleDimensions.Width))
 			{
 				case 96: trigger = 0; scaling = 1.0F; break;
 				case 128: trigger = 0; scaling = 1.39F; break;
@@ -572,12 +572,12 @@ namespace FootballMonitor
 				if (frm.ShowDialog() == DialogResult.OK)
 				{
 					// With no competition list, the sub-dialog worked on the same team list
-					// object. Its result, and whether it changed anything, are taken over
-					// directly.
+					// object. Its result is taken over, and a change it made is added to
+					// the earlier ones.
 					if (this.watchcompetitions == null)
 					{					
 						this.watchteams = frm.watchteams;					
-						this.changed = frm.changed;					
+						this.changed = this.changed || frm.changed;					
 					}
 					else
 					{

@@ -508,8 +508,8 @@ namespace FootballMonitor
                     ProcessWebsiteData(dataresults);
                 }
 
-                // The available list is rebuilt from allteams, while the watching list is left as
-                // it is.
+                // The available list is rebuilt from allteams, leaving out the teams now in the
+                // watching list, which is left as it is.
                 lvSelect.Items.Clear();
 
                 bool found = false;
@@ -518,9 +518,9 @@ namespace FootballMonitor
                 {
                     found = false;
 
-                    foreach (string cteams in watchteams)
+                    foreach (ListViewItem cteams in lvSelected.Items)
                     {
-                        if (team == cteams)
+                        if (team == cteams.Text)
                         {
                             found = true;
                         }

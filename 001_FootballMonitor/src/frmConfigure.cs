@@ -312,6 +312,8 @@ namespace FootballMonitor
                 }
             }
 
+            f.Dispose();
+
             this.Show();
         }
 
@@ -333,6 +335,8 @@ namespace FootballMonitor
                 refreshfreq = Convert.ToInt32(f.cmbFrequency.SelectedItem);
                 uselog = Convert.ToInt32(f.cmbLogLevel.SelectedItem);
             }
+
+            f.Dispose();
 
             this.Show();
         }

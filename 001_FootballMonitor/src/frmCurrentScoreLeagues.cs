@@ -201,10 +201,10 @@ namespace FootballMonitor
                         scores = strScore.Split(new char[] { ':' });
                         // Extra-time and penalty suffixes are stripped from the away score so
                         // Convert.ToInt32 can parse it, e.g. "2 AET" becomes "2 ".
-                        if (scores[1].ToUpper().IndexOf("AET") >= 0)
+                        if (scores.Length > 1 && scores[1].ToUpper().IndexOf("AET") >= 0)
                             scores[1] = scores[1].ToUpper().Replace("AET", "");
 
-                        if (scores[1].ToUpper().IndexOf("PEN") >= 0)
+                        if (scores.Length > 1 && scores[1].ToUpper().IndexOf("PEN") >= 0)
                             scores[1] = scores[1].ToUpper().Replace("PEN", "");
 
                         // A row that fails to convert is reported and skipped; the loop goes on
@@ -216,7 +216,7 @@ namespace FootballMonitor
                         }
                         catch 
                         {
-                            MessageBox.Show("ProcessWebsiteData - " + strTime + "|" + homescore[0] + "|" + homescore[1] + "|" + scores[0] + "|" + scores[1]);
+                            MessageBox.Show("ProcessWebsiteData - " + strTime + "|" + string.Join("|", homescore) + "|" + string.Join("|", scores));
                         }
                         // Continues after the "<br />" of this row; the loop ends only when
                         // "</div>" sits exactly at index.
@@ -236,10 +236,10 @@ namespace FootballMonitor
             string strActual;
             try
             {
-                // The page time is read as today's date in the device's local kind, so ToLocalTime
-                // shifts it by the local offset, e.g. 15:00 at UTC+1 gives 16:00; minutes are
-                // padded to two digits, hours are not.
-                testdate = DateTime.Today.Add(TimeSpan.Parse(time));
+                // The page time is read as UTC on today's date, so ToLocalTime shifts it by the
+                // local offset, e.g. 15:00 at UTC+1 gives 16:00; minutes are padded to two
+                // digits, hours are not.
+                testdate = DateTime.SpecifyKind(DateTime.Today.Add(TimeSpan.Parse(time)), DateTimeKind.Utc);
                 strActual = testdate.ToLocalTime().Hour + ":" + testdate.ToLocalTime().Minute.ToString("00");
             }
             catch (Exception e)
@@ -336,6 +336,7 @@ namespace FootballMonitor
             // the next form can pick that competition.
             frmCurrentScores fcs = new frmCurrentScores(this, ((Button)sender).Text, matches, this.usefile, this.url);
             fcs.ShowDialog();
+            fcs.Dispose();
         }
 
         private void scrollwindow(object sender, EventArgs e)
@@ -376,9 +377,11 @@ namespace FootballMonitor
             }
             // The final gap is not part of the panel height; with no buttons the height is 0.
             this.pnlLeagues.Height = ypos - gap;
-            // The scrollbar is only ever hidden here, never shown again.
+            // The scrollbar is shown only when the buttons overflow the form.
             if (this.pnlLeagues.Height < this.Height)
                 this.scroll.Visible = false;
+            else
+                this.scroll.Visible = true;
         }
 
         private void MIRefresh_Click(object sender, EventArgs e)
@@ -390,7 +393,10 @@ namespace FootballMonitor
             {
                 Control c = this.pnlLeagues.Controls[i];
                 if (c.GetType().Equals(typeof(System.Windows.Forms.Button)))
+                {
                     this.pnlLeagues.Controls.Remove(c);
+                    c.Dispose();
+                }
             }
             LoadWebsiteData();
             DrawMatches();

@@ -199,11 +199,14 @@ namespace FootballMonitor
             // The last row added an extra gap, so it is taken off the panel height.
             this.pnlLeagues.Height = y - yspacing;
 
-            // The scroll bar is only hidden here and is never shown again by this method, so a
-            // refresh that brings back more rows leaves it hidden.
+            // The scroll bar is shown only when the rows overflow the form, also after a refresh.
             if (pnlLeagues.Height < this.Height)
             {
                 scroll.Visible = false;
+            }
+            else
+            {
+                scroll.Visible = true;
             }
         }
 
@@ -222,10 +225,13 @@ namespace FootballMonitor
             // alone.
             matches.Clear();
             // The controls are copied into a separate list first, because removing them from the
-            // collection that is being enumerated would break the loop.
+            // collection that is being enumerated would break the loop. Each one, with the font
+            // DrawMatches made for it, is disposed.
             foreach (Control con in new ArrayList(pnlLeagues.Controls))
             {
                 pnlLeagues.Controls.Remove(con);
+                con.Font.Dispose();
+                con.Dispose();
             }
 
             LoadWebsiteData();
@@ -434,13 +440,13 @@ namespace FootballMonitor
                             string[] scoresplit = homeawayscore.Split(new Char[] { ':' });
 
                             // remove AET on scores
-                            if (scoresplit[1].ToUpper().IndexOf("AET") >= 0)
+                            if (scoresplit.Length > 1 && scoresplit[1].ToUpper().IndexOf("AET") >= 0)
                             {
                                 scoresplit[1] = scoresplit[1].ToUpper().Replace("AET", "");
                             }
 
                             // remove PEN on scores
-                            if (scoresplit[1].ToUpper().IndexOf("PEN") >= 0)
+                            if (scoresplit.Length > 1 && scoresplit[1].ToUpper().IndexOf("PEN") >= 0)
                             {
                                 scoresplit[1] = scoresplit[1].ToUpper().Replace("PEN", "");
                             }
@@ -465,7 +471,7 @@ namespace FootballMonitor
                             }
                             catch
                             {
-                                MessageBox.Show("ProcessWebsiteData - " + time + "|" + teamsplit[0] + "|" + teamsplit[1] + "|" + scoresplit[0] + "|" + scoresplit[1]);
+                                MessageBox.Show("ProcessWebsiteData - " + time + "|" + string.Join("|", teamsplit) + "|" + string.Join("|", scoresplit));
                             }
 
 
@@ -493,9 +499,9 @@ namespace FootballMonitor
 
             try
             {
-                systemtime = DateTime.Today.Add(TimeSpan.Parse(time));
-                // The parsed time is treated as a time on today's date and turned into local time.
-                // If parsing fails, null is returned and used as the kick-off text.
+                systemtime = DateTime.SpecifyKind(DateTime.Today.Add(TimeSpan.Parse(time)), DateTimeKind.Utc);
+                // The parsed time is treated as a UTC time on today's date and turned into local
+                // time. If parsing fails, null is returned and used as the kick-off text.
                 returntime = systemtime.ToLocalTime().Hour + ":" + systemtime.ToLocalTime().Minute.ToString("00");
             }
             catch (Exception e)
@@ -633,6 +639,7 @@ namespace FootballMonitor
 
             frmDetails frm = new frmDetails(this, ss);
             frm.ShowDialog();
+            frm.Dispose();
         }
         
 

@@ -148,7 +148,7 @@ namespace FootballMonitor
 
 				// Store and Display Score
 				start = data.IndexOf("<strong>", end) + 8;
-				end = data.IndexOf("</strong>");
+				end = data.IndexOf("</strong>", start);
 				dash = data.IndexOf(":", start);
 				string homescore = data.Substring(start, dash - start);
 				string awayscore = data.Substring(dash + 1, end - dash - 1);

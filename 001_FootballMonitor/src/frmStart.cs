@@ -121,6 +121,7 @@ namespace FootballMonitor
 			frmConfigure frmConfigure1;
 			frmConfigure1 = new frmConfigure();
 			frmConfigure1.ShowDialog();
+			frmConfigure1.Dispose();
 		}
 
 		private void btnExit_Click(object sender, System.EventArgs e)
@@ -139,6 +140,7 @@ namespace FootballMonitor
 			// yesterday's results, 3 for tomorrow.
 			frmDisplayScores = new frmCurrentScoreLeagues(this, 1); // Display current (today)
 			frmDisplayScores.ShowDialog();
+			frmDisplayScores.Dispose();
 		}
 
 		private void btnTodaysMatches_Click(object sender, System.EventArgs e)
@@ -147,6 +149,7 @@ namespace FootballMonitor
 			frmCurrentScoreLeagues frmDisplayScores;
 			frmDisplayScores = new frmCurrentScoreLeagues(this, 0); // Display fixtures (today)
 			frmDisplayScores.ShowDialog();
+			frmDisplayScores.Dispose();
 		}
 
 		private void btnViewLog_Click(object sender, System.EventArgs e)
@@ -155,6 +158,7 @@ namespace FootballMonitor
 			frmLog frmLog1;
 			frmLog1 = new frmLog(this);
 			frmLog1.ShowDialog();
+			frmLog1.Dispose();
 
 		}
 
@@ -169,6 +173,7 @@ namespace FootballMonitor
 			frmCurrentScoreLeagues frmDisplayScores;
 			frmDisplayScores = new frmCurrentScoreLeagues(this, 2); // Display results (yesterday)
 			frmDisplayScores.ShowDialog();
+			frmDisplayScores.Dispose();
 		}
 
 		private void btnTomorrow_Click(object sender, System.EventArgs e)
@@ -177,6 +182,7 @@ namespace FootballMonitor
 			frmCurrentScoreLeagues frmDisplayScores;
 			frmDisplayScores = new frmCurrentScoreLeagues(this, 3); // Display tomorrow
 			frmDisplayScores.ShowDialog();
+			frmDisplayScores.Dispose();
 		}
 
 	}

@@ -189,8 +189,8 @@ namespace FootballMonitor
 				} 
 				catch(WebException ex) 
 				{
-					// For an HTTP error status, the error body is shown. It is also read into
-					// tempString, which is returned as if it were page content.
+					// For an HTTP error status, the error body is shown and nothing is returned, so
+					// the table and its cache stay as they were.
 					if(ex.Status==WebExceptionStatus.ProtocolError) 
 					{
 						streamDown=ex.Response.GetResponseStream();
@@ -200,6 +200,7 @@ namespace FootballMonitor
 						srd.Close();
 						
 						MessageBox.Show("ERROR RESPONSE\n"+tempString);
+						return null;
 					} 
 					else if(ex.Status==WebExceptionStatus.ConnectFailure) 
 					{

@@ -47,7 +47,7 @@ public class ConfigureTests
         {
             site.pages[Site.Today] = Site.Scores("England:Premier League", Site.NotStarted("15:00", "Chelsea", "Everton"),
                 "Scotland:Premiership", Site.Played("HT", "Celtic", "Chelsea", "0:0", "5"));
-            string[] got = null;
+            string[] got = null, again = null;
             Ui.Start(DialogResult.Yes);
             Ui.Then(f =>
             {
@@ -63,13 +63,17 @@ public class ConfigureTests
                 Ui.Click(Ui.Get<Button>(f, "btnAdd"));
                 ((frmChooseTeams)f).lvSelected.Items[0].Checked = true;
                 Ui.Click(Ui.Get<Button>(f, "btnRemove"));
+                Ui.Click(Ui.Get<Button>(f, "btnGetTeams"));
+                again = select.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                 f.Menu.MenuItems[0].PerformClick();
             });
     
             new frmConfigure().ShowDialog();
 
-            // the watched team is not offered; each team is written once
+            // the watched team is not offered; each team is written once; fetched again, the list
+            // follows the moves made
             Assert.Equal(new[] { "Celtic", "Chelsea", "Everton" }, got);
+            Assert.Equal(new[] { "Arsenal", "Celtic", "Everton" }, again);
             Assert.Equal("Arsenal\nCeltic\nChelsea\nEverton\n", Ui.Read("teams.txt"));
             Assert.EndsWith("[CTeams]\nChelsea\n", Ui.Read("config.txt"));
         }

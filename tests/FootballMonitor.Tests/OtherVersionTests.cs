@@ -48,6 +48,14 @@ public class OtherVersionTests
         File.Delete(Path.Combine(Ui.folder, "lg1.dat"));
         using (Site site = new Site())
         {
+            // an error page leaves no table, and a drag over none shows no error
+            Ui.Start(DialogResult.OK);
+            CLeagueControl none = Ui.Get<CLeagueControl>(new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts()), "txtLeague");
+            Call(none, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 50, 50, 0));
+            Call(none, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 50, 20, 0));
+            Assert.Null(none.Data);
+            Assert.Equal(new[] { "ERROR RESPONSE\nNot found" }, Ui.messages);
+
             site.pages[TableUrl] = "<table><tr><th>#</th><th>Team</th><th>P</th></tr>"
                 + "<tr><td class=\"rank\">1</td><td>Liverpool</td><td>3</td><td>2</td><td>1</td><td>0</td><td>4</td><td>2</td><td>2</td><td>7</td></tr>"
                 + "<tr><td class=\"rank\">2</td><td>Arsenal</td><td>2</td><td>1</td><td>1</td><td>0</td><td>3</td><td>2</td><td>1</td><td>4</td></tr></table>";
@@ -63,7 +71,15 @@ public class OtherVersionTests
             site.pages.Clear();
             table = new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts());
             Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "txtLeague").Data.Cast<string[]>());
-            Assert.Single(site.asked);
+            Assert.Equal(2, site.asked.Count);
+
+            // a refresh answered with an error page keeps the table and its cache
+            string cache = Ui.Read("lg1.dat");
+            Ui.Start(DialogResult.OK);
+            table.Menu.MenuItems[0].PerformClick();
+            Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "txtLeague").Data.Cast<string[]>());
+            Assert.Equal(cache, Ui.Read("lg1.dat"));
+            Assert.Equal(new[] { "ERROR RESPONSE\nNot found" }, Ui.messages);
         }
     }
 
@@ -101,9 +117,9 @@ public class OtherVersionTests
         }
     }
 
-    static void Call(CScores scores, string method, EventArgs e)
+    static void Call(Control control, string method, EventArgs e)
     {
-        typeof(CScores).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scores, new object[] { e });
+        typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
     }
 
     static string Selected(CScores scores, int tapy)
@@ -147,6 +163,10 @@ public class OtherVersionTests
         Assert.Equal(-20, Ui.Get<int>(scores, "scrolloffset"));
         MoveTo(scores, 260);
         Assert.Equal(-20, Ui.Get<int>(scores, "scrolloffset"));
+
+        // a shorter list then ends the view at its last row: 3 + header 20 + row 18 in 40
+        scores.AddScores(new ArrayList(Ui.Get<ArrayList>(matches, "matches").GetRange(0, 1)), Settings(new ArrayList(), new ArrayList()), Texts());
+        Assert.Equal(-1, Ui.Get<int>(scores, "scrolloffset"));
     }
 
     // The pointer moves on the display, where the device stand-in reads it; the animation tick
@@ -211,6 +231,7 @@ public class OtherVersionTests
             search.Text = "ar";
             Ui.Click(Ui.Get<Button>(f, "btnSearch"));
             Press(f, "England");
+            Press(f, "Scotland");
             f.Close();
         });
         Ui.Then(f =>
@@ -230,6 +251,8 @@ public class OtherVersionTests
             Press(f, "Chelsea");
             f.Menu.MenuItems[0].PerformClick();
         });
+        // another country closed with OK and no change keeps the change made
+        Ui.Then(f => f.Menu.MenuItems[0].PerformClick());
 
         choose.ShowDialog();
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Linq;
 using System.Windows.Forms;
@@ -23,6 +24,20 @@ public class ScoresTests
             // on the results view a competition whose only match is postponed gets no button
             frmCurrentScoreLeagues results = new frmCurrentScoreLeagues(new Form(), 2);
             Assert.Equal(new[] { "Spain:La Liga" }, Ui.All<Button>(results).Select(b => b.Text));
+
+            // a refresh that brings more buttons than fit shows the scrollbar
+            site.pages[Site.Today] = Site.Scores(Enumerable.Range(1, 8).SelectMany(n => new[] { "League " + n, Site.NotStarted("15:00", "A", "B") }).ToArray());
+            bool shown = true;
+            Ui.Start(DialogResult.OK);
+            Ui.Then(f =>
+            {
+                shown = Ui.Get<VScrollBar>(f, "scroll").Visible;
+                f.Menu.MenuItems[0].PerformClick();
+                shown = !shown && Ui.Get<VScrollBar>(f, "scroll").Visible;
+                f.Close();
+            });
+            today.ShowDialog();
+            Assert.True(shown);
         }
     }
 
@@ -34,7 +49,13 @@ public class ScoresTests
         {
             site.pages[Site.Today] = Site.Scores("England:Premier League", Site.NotStarted("15:00", "Arsenal", "Chelsea"),
                 Site.Played("67'", "Everton", "Fulham", "2:1", "2"), "Spain:La Liga", Site.Played("FT", "Sevilla", "Valencia", "2:2", "3"));
+            // the site's kick-off time (UTC) is shown in local time, here UTC+1
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT-1");
+            TimeZoneInfo.ClearCachedData();
             frmCurrentScoreLeagues leagues = new frmCurrentScoreLeagues(new Form(), 0);
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
             string[] shown = null;
             Ui.Start(DialogResult.Yes);
             Ui.Then(f =>
@@ -50,7 +71,7 @@ public class ScoresTests
             });
             leagues.ShowDialog();
 
-            Assert.Equal(new[] { "15:00", "Arsenal", "Chelsea", "67'", "Everton", "2", "Fulham", "1", ">" }, shown);
+            Assert.Equal(new[] { "16:00", "Arsenal", "Chelsea", "67'", "Everton", "2", "Fulham", "1", ">" }, shown);
             Assert.Contains("add Fulham to the watch list", Assert.Single(Ui.messages));
             Assert.EndsWith("[CTeams]\nArsenal\nFulham\n", Ui.Read("config.txt"));
         }

@@ -28,7 +28,7 @@ namespace FootballMonitor.Controls
 		{
 			float scale=1.0f;
 
-			switch((int)AutoScaleDimensions.Width)
+			switch((int)CurrentAutoScaleDimensions.Width)
 			{
 				case 128:
 					scale=1.39f;

@@ -46,8 +46,8 @@ namespace FootballMonitorService
             // ShowDialog is modal and blocks this thread until the user closes the form, so
             // further score updates on this thread wait until then.
             myUpdateForm.ShowDialog();
-            // Clearing the reference does not dispose the form, and the local goes out of scope on
-            // return anyway.
+            // A form shown with ShowDialog is not disposed when it closes, so it is disposed here.
+            myUpdateForm.Dispose();
             myUpdateForm=null;
             return;
         }                          
