@@ -27,17 +27,18 @@ public class ScoresTests
 
             // a refresh that brings more buttons than fit shows the scrollbar
             site.pages[Site.Today] = Site.Scores(Enumerable.Range(1, 8).SelectMany(n => new[] { "League " + n, Site.NotStarted("15:00", "A", "B") }).ToArray());
-            bool shown = true;
+            bool before = true, after = false;
             Ui.Start(DialogResult.OK);
             Ui.Then(f =>
             {
-                shown = Ui.Get<VScrollBar>(f, "scroll").Visible;
+                before = Ui.Get<VScrollBar>(f, "scroll").Visible;
                 f.Menu.MenuItems[0].PerformClick();
-                shown = !shown && Ui.Get<VScrollBar>(f, "scroll").Visible;
+                after = Ui.Get<VScrollBar>(f, "scroll").Visible;
                 f.Close();
             });
             today.ShowDialog();
-            Assert.True(shown);
+            Assert.False(before);
+            Assert.True(after);
         }
     }
 
