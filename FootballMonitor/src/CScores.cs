@@ -108,7 +108,7 @@ namespace FootballMonitor
 			}
 			if(bufferBitmap!=null)
 			{
-				((System.Drawing.Image)bufferBitmap).Dispose();
+				bufferBitmap.Dispose();
 			}
 			if(bufferGraphics!=null)
 			{
@@ -151,7 +151,7 @@ namespace FootballMonitor
 		/// </summary>
 		private void CalculateHeight()
 		{
-			CMatch computer=null;
+			CMatch previous=null;
 			int ypos=3;
 			float scale=1.0f;
 			int ch,mh;
@@ -178,14 +178,14 @@ namespace FootballMonitor
 			{
 				if(drawcompetition)
 				{
-					if(computer==null || computer.competition!=match.competition)
+					if(previous==null || previous.competition!=match.competition)
 					{		
 						ypos+=ch;
 					}
 				}
 				if(drawdates)
 				{
-					if(computer==null || computer.date!=match.date)
+					if(previous==null || previous.date!=match.date)
 					{
 						// Setting the offset before adding the header height makes that header the
 						// top row.
@@ -198,7 +198,7 @@ namespace FootballMonitor
 				}
 				ypos+=mh+8;
 
-				computer=match;
+				previous=match;
 			}
 			totalheight=ypos;
 			// A shorter list, or today's header near the end, keeps the offset within
@@ -261,7 +261,7 @@ namespace FootballMonitor
 
 			if(bufferBitmap!=null)
 			{
-				((System.Drawing.Image)bufferBitmap).Dispose();
+				bufferBitmap.Dispose();
 				bufferBitmap = null;
 			}
 		}
@@ -421,7 +421,7 @@ namespace FootballMonitor
 			// size at 192 dpi.
 			backBuffer.DrawImage(img,new Rectangle(-Left,-Top,(int)(img.Width*scale/2),(int)(img.Height*scale/2)),new Rectangle(0,0,img.Width,img.Height),GraphicsUnit.Pixel);
 
-			CMatch computer=null;
+			CMatch previous=null;
 			// scrolloffset is zero or negative, so rows above the view get negative y.
 			int ypos=3+scrolloffset;
 			Font h=null;
@@ -441,7 +441,7 @@ namespace FootballMonitor
 
 					if(drawcompetition)
 					{
-						if(computer==null || computer.competition!=match.competition)
+						if(previous==null || previous.competition!=match.competition)
 						{		
 							// A header is drawn only if its top or bottom edge lies inside the
 							// view, but its height is always added.
@@ -475,7 +475,7 @@ namespace FootballMonitor
 
 					if(drawdates)
 					{
-						if(computer==null || computer.date!=match.date)
+						if(previous==null || previous.date!=match.date)
 						{
 							if((ypos-2>0 && ypos-2<Height) || (ypos-2+ch>0 && ypos-2+ch<Height))
 							{
@@ -558,7 +558,7 @@ namespace FootballMonitor
 						ypos+=mh+8;
 					}
 
-					computer=match;
+					previous=match;
 				}
 			}
 			else if(drawcompetition)
@@ -680,13 +680,13 @@ namespace FootballMonitor
 
 			try
 			{
-				CMatch computer=null;
+				CMatch previous=null;
 				int ypos=3+scrolloffset;
 				foreach(CMatch match in watchmatches)
 				{
 					if(drawcompetition)
 					{
-						if(computer==null || computer.competition!=match.competition)
+						if(previous==null || previous.competition!=match.competition)
 						{		
 							if(posy>=ypos && posy<=ypos+ch)
 							{
@@ -698,7 +698,7 @@ namespace FootballMonitor
 
 					if(drawdates)
 					{
-						if(computer==null || computer.date!=match.date)
+						if(previous==null || previous.date!=match.date)
 						{
 							if(posy>=ypos && posy<=ypos+ch)
 							{
@@ -714,7 +714,7 @@ namespace FootballMonitor
 					}
 					ypos+=mh+8;
 
-					computer=match;
+					previous=match;
 				}
 			}
 			catch(Exception e)
@@ -758,18 +758,18 @@ namespace FootballMonitor
 				if(mousedown && totalheight>Height)
 				{
 					step++;
-					int proposedoffsetx=starty-diffy;
-					if(proposedoffsetx>0)
+					int proposedoffset=starty-diffy;
+					if(proposedoffset>0)
 					{
-						proposedoffsetx=0;
+						proposedoffset=0;
 					}
-					if(proposedoffsetx<-totalheight+Height)
+					if(proposedoffset<-totalheight+Height)
 					{
-						proposedoffsetx=-totalheight+Height;
+						proposedoffset=-totalheight+Height;
 					}
 
 					step++;
-					scrolloffset=proposedoffsetx;
+					scrolloffset=proposedoffset;
 
 					redraw=true;	
 					step++;
@@ -817,16 +817,16 @@ namespace FootballMonitor
 				renderLockFlag = true;
 				if(mousedown && totalheight>Height)
 				{
-					int proposedoffsetx=starty-(y-GetMousePosition().Y);
-					if(proposedoffsetx>0)
+					int proposedoffset=starty-(y-GetMousePosition().Y);
+					if(proposedoffset>0)
 					{
-						proposedoffsetx=0;
+						proposedoffset=0;
 					}
-					if(proposedoffsetx<-totalheight+Height)
+					if(proposedoffset<-totalheight+Height)
 					{
-						proposedoffsetx=-totalheight+Height;
+						proposedoffset=-totalheight+Height;
 					}
-					scrolloffset=proposedoffsetx;
+					scrolloffset=proposedoffset;
 					Invalidate();
 				}
 			}
