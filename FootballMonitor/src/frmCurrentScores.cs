@@ -40,15 +40,15 @@ namespace FootballMonitor
         // 0 = Main, 1 = Live, 
         // 2 = Yesterdays results, 3 = Tomorrows matches
         public frmCurrentScores(System.Windows.Forms.Form upwindow, string competition,
-                ArrayList match, bool usefil, int url)
+                ArrayList matches, bool usefile, int url)
         {
             InitializeComponent();
             this.url = url;
 
             this.upwindow = upwindow;
             comp = competition;
-            matches = match;
-            usefile = usefil;
+            this.matches = matches;
+            this.usefile = usefile;
 
             path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
@@ -216,7 +216,7 @@ namespace FootballMonitor
             // reach is Maximum minus LargeChange plus 1, so at that value the panel's bottom lines
             // up with the form's bottom. For example, with Maximum 100, LargeChange 30, a panel of
             // 500 and a form of 215, a value of 71 moves the panel up by 285.
-            pnlLeagues.Location = new Point(pnlLeagues.Location.X, -(int)((double)scroll.Value / ((double)scroll.Maximum - (double)scroll.LargeChange +1) * (double)(pnlLeagues.Height - this.Height)));
+            pnlLeagues.Location = new Point(pnlLeagues.Location.X, -(int)(scroll.Value / ((double)scroll.Maximum - scroll.LargeChange + 1) * (pnlLeagues.Height - this.Height)));
         }
 
         private void MIRefresh_Click(object sender, EventArgs e)
@@ -286,11 +286,11 @@ namespace FootballMonitor
             
             string time;
             string homeawayscore;
-            string team;
-            string type;
+            string link;
+            string teams;
             string[] teamsplit;
             bool completedate;
-            bool scoreexists;
+            bool postponed;
             string href;
 
             // mark all matches as not found
@@ -376,18 +376,18 @@ namespace FootballMonitor
                             time = TranslateTime(time);
                         }
 
-                        // A span straight after the time means a score is shown. That markup nests
+                        // A span straight after the time is the postponed mark. That markup nests
                         // two spans, so the team text starts after the double closing span, which
                         // is 14 characters long.
                         if (homeawayscore.Substring(innerend, 5) == "<span")
                         {
                             innerstart = homeawayscore.IndexOf("</span></span>") + 14;
-                            scoreexists = true;
+                            postponed = true;
                         }
                         else
                         {
                             innerstart = homeawayscore.IndexOf("</span>") + 7;
-                            scoreexists = false;
+                            postponed = false;
                         }
 
                         innerend = homeawayscore.IndexOf("<strong>", innerstart);
@@ -395,34 +395,34 @@ namespace FootballMonitor
                         // This text holds both team names joined by a hyphen, for example "Home -
                         // Away". A team name that itself contains a hyphen shifts the split, and
                         // the away name would become the second piece.
-                        type = homeawayscore.Substring(innerstart, innerend - innerstart);
+                        teams = homeawayscore.Substring(innerstart, innerend - innerstart);
                         
 
 
                         // team + score
-                        teamsplit = type.Split(new Char[] { '-' });
+                        teamsplit = teams.Split(new Char[] { '-' });
 
                         innerstart = homeawayscore.IndexOf("</strong>", innerend);
-                        team = homeawayscore.Substring(innerend + "<strong>".Length, innerstart - innerend - "<strong>".Length);
+                        link = homeawayscore.Substring(innerend + "<strong>".Length, innerstart - innerend - "<strong>".Length);
                             
                              
                             // When the strong block holds a link, the link target becomes the
                             // details address and its text becomes the score. An empty score text
                             // or no link at all gives "-1:-1", which marks a match with no score.
-                            if (team != "" && team.Substring(0, 2) == "<a")
+                            if (link != "" && link.Substring(0, 2) == "<a")
                             {
 
                                 // get the href
-                                int idstart = team.IndexOf("href=\"") + 6;
-                                int idend = team.IndexOf("\"", idstart);
+                                int idstart = link.IndexOf("href=\"") + 6;
+                                int idend = link.IndexOf("\"", idstart);
 
-                                href = team.Substring(idstart, idend - idstart);
+                                href = link.Substring(idstart, idend - idstart);
 
                                 // get the text
-                                idstart = team.IndexOf(">", idend) + 1;
-                                idend = team.IndexOf("<", idstart);
+                                idstart = link.IndexOf(">", idend) + 1;
+                                idend = link.IndexOf("<", idstart);
 
-                                homeawayscore = team.Substring(idstart, idend - idstart);
+                                homeawayscore = link.Substring(idstart, idend - idstart);
                                 if (homeawayscore == "")
                                     homeawayscore = "-1:-1";
                             }
@@ -464,7 +464,7 @@ namespace FootballMonitor
                                                             teamsplit[1],
                                                             Convert.ToInt32(scoresplit[0]),
                                                             Convert.ToInt32(scoresplit[1]),
-                                                            scoreexists,
+                                                            postponed,
                                                             href
                                                         );
                                 matches.Add(match);
@@ -613,9 +613,9 @@ namespace FootballMonitor
         private void addTeam_Click(object sender, EventArgs e)
         {
 
-            string ss = ((Button)sender).Text;
+            string team = ((Button)sender).Text;
 
-            DialogResult dr = MessageBox.Show("Are you sure you want to add " + ss.Trim() + " to the watch list?", 
+            DialogResult dr = MessageBox.Show("Are you sure you want to add " + team.Trim() + " to the watch list?", 
                                                 "Add Team to Watch list", 
                                                 MessageBoxButtons.YesNo, 
                                                 MessageBoxIcon.Question, 
@@ -625,7 +625,7 @@ namespace FootballMonitor
             {
                 // A team is added even when it is already on the list, so the file can end up
                 // holding the same team more than once.
-                watchteams.Add(ss.Trim());
+                watchteams.Add(team.Trim());
                 SaveConfig();
             }
         }
@@ -635,9 +635,9 @@ namespace FootballMonitor
             // show user wait cursor
             Cursor.Current = Cursors.WaitCursor;
 
-            string ss = (string)((Controls.Windows.Forms.ButtonEx)sender).Tag;
+            string link = (string)((Controls.Windows.Forms.ButtonEx)sender).Tag;
 
-            frmDetails frm = new frmDetails(this, ss);
+            frmDetails frm = new frmDetails(this, link);
             frm.ShowDialog();
             frm.Dispose();
         }
