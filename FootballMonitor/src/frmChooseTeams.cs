@@ -156,22 +156,22 @@ namespace FootballMonitor
         {
             try
             {
-                int size1;
-                int size2;
+                int startindex;
+                int endindex;
 
                 //find the start of the game list
-                size1 = data.IndexOf("<div id=\"score-data\">") + "<div id=\"score-data\">".Length + 4;
+                startindex = data.IndexOf("<div id=\"score-data\">") + "<div id=\"score-data\">".Length + 4;
                 //find the start of the next section (league)
-                size2 = data.IndexOf("</h4>", size1);
+                endindex = data.IndexOf("</h4>", startindex);
                 //get the league text
-                string leaguetxt = data.Substring(size1, size2 - size1);
+                string leaguetxt = data.Substring(startindex, endindex - startindex);
 
                 // Puts the search position just after the first league heading, where the first
                 // fixture row starts.
-                size1 = size2 + "</h4>".Length;
+                startindex = endindex + "</h4>".Length;
 
-                string extl;
-                string[] middle;
+                string cell;
+                string[] teams;
 
                 int start, end;
 
@@ -180,64 +180,64 @@ namespace FootballMonitor
                 while (true)
                 {
                     //find the end of the datagrid
-                    size2 = data.IndexOf("</div>", size1);
+                    endindex = data.IndexOf("</div>", startindex);
                     //if the game list start is at the same place then we have got to the end
-                    if (size1 == size2)
+                    if (startindex == endindex)
                     {
                         break;
                     }
                     //find the start of the next section (league)
-                    size2 = data.IndexOf("<h4>", size1);
+                    endindex = data.IndexOf("<h4>", startindex);
                     //make sure it is at the same place we have searched to
-                    if (size1 == size2)
+                    if (startindex == endindex)
                     {
                         //find the end of the next section (league)
-                        size2 = data.IndexOf("</h4>", size1);
+                        endindex = data.IndexOf("</h4>", startindex);
                         //get the league text
-                        leaguetxt = data.Substring(size1 + "<h4>".Length, size2 - size1 - "<h4>".Length);
+                        leaguetxt = data.Substring(startindex + "<h4>".Length, endindex - startindex - "<h4>".Length);
                         //update the search position
-                        size1 = size2 + "</h4>".Length;
+                        startindex = endindex + "</h4>".Length;
                     }
 
                     //find the end of the cell we want to search
-                    size2 = data.IndexOf("<br />", size1) + "<br />".Length;
+                    endindex = data.IndexOf("<br />", startindex) + "<br />".Length;
 
                     //get the cell
-                    extl = data.Substring(size1, size2 - size1);
+                    cell = data.Substring(startindex, endindex - startindex);
 
                     //find the start and end of the part we want from within that cell
-                    start = extl.IndexOf(">") + 1;
-                    // teamstxt is the text between the first ">" and the next "<" in the row.
-                    end = extl.IndexOf("<", start);
+                    start = cell.IndexOf(">") + 1;
+                    // timetxt is the row's time: the text between the first ">" and the next "<".
+                    end = cell.IndexOf("<", start);
 
                     //get the text
-                    string teamstxt = extl.Substring(start, end - start);
+                    string timetxt = cell.Substring(start, end - start);
 
                     //get the text
-                    if (extl.Substring(end, 5) == "<span")
+                    if (cell.Substring(end, 5) == "<span")
                     {
                         // 14 is the length of "</span></span>", so start lands just past it; the
                         // single-span case below skips 7 characters.
-                        start = extl.IndexOf("</span></span>") + 14;
+                        start = cell.IndexOf("</span></span>") + 14;
                     }
                     else
                     {
-                        start = extl.IndexOf("</span>") + 7;
+                        start = cell.IndexOf("</span>") + 7;
                     }
 
                     // The names run from there up to "<strong>", so a row without "<strong>"
                     // throws and stops the whole parse.
-                    end = extl.IndexOf("<strong>", start);
-                    extl = extl.Substring(start, end - start);
+                    end = cell.IndexOf("<strong>", start);
+                    cell = cell.Substring(start, end - start);
 
                     // A text such as "Leeds - Hull" gives "Leeds " and " Hull"; CheckTeams trims
                     // them, but a name that itself contains '-' is split in two.
-                    middle = extl.Split('-');
+                    teams = cell.Split('-');
 
-                    CheckTeams(middle);
+                    CheckTeams(teams);
 
                     // The next row starts right after this row's "<br />".
-                    size1 = size2;
+                    startindex = endindex;
                 }
 
                 // Overwrites teams.txt with the full merged list, including the names that were
@@ -245,9 +245,9 @@ namespace FootballMonitor
                 StreamWriter fout = new StreamWriter(path + @"\teams.txt", false);
                 fout.AutoFlush = false;
 
-                foreach (string tidyme in allteams)
+                foreach (string team in allteams)
                 {
-                    fout.WriteLine(tidyme);
+                    fout.WriteLine(team);
                 }
 
                 fout.Close();
