@@ -179,7 +179,7 @@ namespace FootballMonitor
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Text = "Choose Competitions";
             this.Resize += new System.EventHandler(this.frmChooseCompetitions_Resize);
-            this.Load += new System.EventHandler(this.frmChooseTeams_Load);
+            this.Load += new System.EventHandler(this.frmChooseCompetitions_Load);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.frmChooseCompetitions_MouseDown);
             this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.frmChooseCompetitions_MouseUp);
             this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.frmChooseCompetitions_MouseMove);
@@ -196,7 +196,7 @@ namespace FootballMonitor
 			DialogResult = DialogResult.OK;
 		}
 
-		private void frmChooseTeams_Load(object sender, System.EventArgs e)
+		private void frmChooseCompetitions_Load(object sender, System.EventArgs e)
 		{
 			Application.DoEvents();
 			Cursor.Current = Cursors.Default;
@@ -213,8 +213,8 @@ namespace FootballMonitor
 					this.allcompetitions.Add(values[0]);					
 					// A competition entry is named "country:competition". The text before the
 					// colon groups competitions by country.
-					string comp = values[0].Split(':')[0];
-					this.CheckCountry(comp);
+					string country = values[0].Split(':')[0];
+					this.CheckCountry(country);
 					s = sr.ReadLine();
 				}
 				sr.Close();
@@ -264,15 +264,15 @@ namespace FootballMonitor
 			}
 		}	
 
-		private void CheckCountry(string comp)
+		private void CheckCountry(string country)
 		{
 			// BinarySearch needs allcountries to be sorted, so the list is sorted again after each
 			// insert. Countries are compared without regard to case, so one that differs from an
 			// existing entry only in case is not added twice.
-			int i = allcountries.BinarySearch(0, allcountries.Count, comp, new CaseInsensitiveComparer());		
+			int i = allcountries.BinarySearch(0, allcountries.Count, country, new CaseInsensitiveComparer());		
 			if (i < 0)
 			{
-				this.allcountries.Add(comp);
+				this.allcountries.Add(country);
 				this.allcountries.Sort();
 			}
 		}	
@@ -556,7 +556,7 @@ namespace FootballMonitor
 				// This maps the scroll value onto the hidden part of the panel. The reachable
 				// maximum of Value is Maximum - LargeChange + 1, so the top maps to 0 and the
 				// bottom maps to -(panel height - form height).
-				this.pnlLeagues.Location = new Point(this.pnlLeagues.Location.X, -(int) ((double) this.scroll.Value / ((double) this.scroll.Maximum - (double) this.scroll.LargeChange + 1) * ((double) this.pnlLeagues.Height - (double) this.Height)));
+				this.pnlLeagues.Location = new Point(this.pnlLeagues.Location.X, -(int) (this.scroll.Value / ((double) this.scroll.Maximum - this.scroll.LargeChange + 1) * (this.pnlLeagues.Height - this.Height)));
 			}
 			// The background picture sits inside the panel, so it is shifted against the panel
 			// offset to stay fixed on screen while the list scrolls.
@@ -581,12 +581,12 @@ namespace FootballMonitor
 					}
 					else
 					{
-						bool add;
+						bool found;
 						foreach (ToggleButton btn in frm.competitionbuttons)
 						{
 							if (btn.Selected)
 							{
-								add = false;
+								found = false;
 								// The flag is set when the competition is already watched. Only
 								// missing names are added, so the list keeps no duplicates of a
 								// selected entry.
@@ -594,10 +594,10 @@ namespace FootballMonitor
 								{
 									if (btn.Text == comp)
 									{
-										add = true;
+										found = true;
 									}
 								}
-								if (!add)
+								if (!found)
 								{
 									this.watchcompetitions.Add(btn.Text);
 									this.changed = true;
@@ -610,18 +610,18 @@ namespace FootballMonitor
 								// ends that enumeration.
 								while (true)
 								{
-									bool restart = true;
+									bool done = true;
 									foreach (string comp in this.watchcompetitions)
 									{
 										if (btn.Text == comp)
 										{
 											this.watchcompetitions.Remove(comp);
 											this.changed = true;
-											restart = false;
+											done = false;
 											break;
 										}
 									}
-									if (restart)
+									if (done)
 									{
 										break;
 									}
@@ -646,20 +646,20 @@ namespace FootballMonitor
 			frmChooseCompetitions frm = new frmChooseCompetitions(this.settings, this.watchcompetitions, this.watchteams, "", ((ButtonEx) sender).Text, "", this.texts, false);			
 			if (frm.ShowDialog() == DialogResult.OK)
 			{					
-				bool add;
+				bool found;
 				foreach (ToggleButton btn in frm.teambuttons)
 				{
 					if (btn.Selected)
 					{
-						add = false;
-						foreach (string comp in this.watchteams)
+						found = false;
+						foreach (string team in this.watchteams)
 						{
-							if (btn.Text == comp)
+							if (btn.Text == team)
 							{
-								add = true;
+								found = true;
 							}
 						}
-						if (!add)
+						if (!found)
 						{
 							this.changed = true;
 							this.watchteams.Add(btn.Text);
@@ -669,18 +669,18 @@ namespace FootballMonitor
 					{
 						while (true)
 						{
-							bool restart = true;
-							foreach (string comp in this.watchteams)
+							bool done = true;
+							foreach (string team in this.watchteams)
 							{
-								if (btn.Text == comp)
+								if (btn.Text == team)
 								{
-									this.watchteams.Remove(comp);
+									this.watchteams.Remove(team);
 									this.changed = true;
-									restart = false;
+									done = false;
 									break;
 								}
 							}
-							if (restart)
+							if (done)
 							{
 								break;
 							}
@@ -701,20 +701,20 @@ namespace FootballMonitor
 			frmChooseCompetitions frm = new frmChooseCompetitions(this.settings, this.watchcompetitions, this.watchteams, "", "", "", this.texts, true);			
 			if (frm.ShowDialog() == DialogResult.OK)
 			{					
-				bool add;
+				bool found;
 				foreach (ToggleButton btn in frm.teambuttons)
 				{
 					if (btn.Selected)
 					{
-						add = false;
-						foreach (string comp in this.watchteams)
+						found = false;
+						foreach (string team in this.watchteams)
 						{
-							if (btn.Text == comp)
+							if (btn.Text == team)
 							{
-								add = true;
+								found = true;
 							}
 						}
-						if (!add)
+						if (!found)
 						{
 							this.changed = true;
 							this.watchteams.Add(btn.Text);
@@ -724,18 +724,18 @@ namespace FootballMonitor
 					{
 						while (true)
 						{
-							bool restart = true;
-							foreach (string comp in this.watchteams)
+							bool done = true;
+							foreach (string team in this.watchteams)
 							{
-								if (btn.Text == comp)
+								if (btn.Text == team)
 								{
-									this.watchteams.Remove(comp);
+									this.watchteams.Remove(team);
 									this.changed = true;
-									restart = false;
+									done = false;
 									break;
 								}
 							}
-							if (restart)
+							if (done)
 							{
 								break;
 							}
@@ -766,20 +766,20 @@ namespace FootballMonitor
 					frmChooseCompetitions frm = new frmChooseCompetitions(this.settings, this.watchcompetitions, this.watchteams, "", "", this.txtSearch.Text.Trim(), this.texts, false);			
 					if (frm.ShowDialog() == DialogResult.OK)
 					{							
-						bool add;
+						bool found;
 						foreach (ToggleButton btn in frm.teambuttons)
 						{
 							if (btn.Selected)
 							{
-								add = false;
-								foreach (string comp in this.watchteams)
+								found = false;
+								foreach (string team in this.watchteams)
 								{
-									if (btn.Text == comp)
+									if (btn.Text == team)
 									{
-										add = true;
+										found = true;
 									}
 								}
-								if (!add)
+								if (!found)
 								{
 									this.changed = true;
 									this.watchteams.Add(btn.Text);
@@ -789,18 +789,18 @@ namespace FootballMonitor
 							{
 								while (true)
 								{
-									bool restart = true;
-									foreach (string comp in this.watchteams)
+									bool done = true;
+									foreach (string team in this.watchteams)
 									{
-										if (btn.Text == comp)
+										if (btn.Text == team)
 										{
-											this.watchteams.Remove(comp);
+											this.watchteams.Remove(team);
 											this.changed = true;
-											restart = false;
+											done = false;
 											break;
 										}
 									}
-									if (restart)
+									if (done)
 									{
 										break;
 									}
