@@ -35,8 +35,8 @@ namespace FootballMonitor
 		private const int columnposgoalsagainst=198;
 		private const int columnwidthgoalsagainst=17;
 		/// <summary>
-		/// The right edge of the table is 215+19=234, the same literal width used for the title
-		/// band in OnPaint. The drag clamp and the horizontal lines use this sum.
+		/// The right edge of the table is 215+19=234, the width of the title band in OnPaint. The
+		/// drag clamp and the horizontal lines use this sum too.
 		/// </summary>
 		private const int columnposgoaldifference=215;
 		private const int columnwidthgoaldifference=19;
@@ -374,7 +374,7 @@ namespace FootballMonitor
 		{
 			// This records the last completed stage, and the error boxes prefix it to show where
 			// painting failed.
-			int test=0;
+			int stage=0;
 			try 
 			{
 				if(data!=null)
@@ -396,7 +396,7 @@ namespace FootballMonitor
 
 					Graphics g=GetPresentationMedium(e.Graphics);
 
-					test=1;
+					stage=1;
 					// The parent paints its own background into this control's area. The rectangle
 					// is shifted by -Location so the parent's coordinates line up with this
 					// control's origin.
@@ -410,14 +410,14 @@ namespace FootballMonitor
 						ip.InvokePaintBackground(parentargs);
 					}
 				
-					// The title band, then the blue backing for the position and team columns (106
-					// units wide, full height), then the green points column.
-					g.FillRectangle(titlebrush,-offset.X,-offset.Y,(int)(234*ratio),(int)(titleheight*ratio));
-					g.FillRectangle(titlebrush,-offset.X,-offset.Y,(int)(106*ratio),(int)((titleheight+(data.Count*rowheight))*ratio));
+					// The title band, then the blue backing for the position and team columns (up to
+					// the points column, full height), then the green points column.
+					g.FillRectangle(titlebrush,-offset.X,-offset.Y,(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio),(int)(titleheight*ratio));
+					g.FillRectangle(titlebrush,-offset.X,-offset.Y,(int)(columnpospts*ratio),(int)((titleheight+(data.Count*rowheight))*ratio));
 					g.FillRectangle(pointsbrush,(int)((columnpospts*ratio)-offset.X),(int)((titleheight*ratio)-offset.Y),(int)(columnwidthpts*ratio),(int)((data.Count*rowheight)*ratio));
-					test=2;
+					stage=2;
 					g.DrawLine(linepen,-offset.X,(int)((titleheight*ratio)-offset.Y),(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio-offset.X),(int)((titleheight*ratio)-offset.Y));
-					test=3;
+					stage=3;
 					// The team and points separators ignore offset, because those columns stay
 					// fixed while the other columns scroll horizontally.
 					g.DrawLine(linepen,(int)((columnposteam*ratio)),0,(int)((columnposteam*ratio)),(int)((titleheight+(data.Count*rowheight))*ratio));
@@ -431,7 +431,7 @@ namespace FootballMonitor
 					g.DrawLine(linepen,(int)((columnposgoaldifference*ratio-offset.X)),-offset.Y,(int)((columnposgoaldifference*ratio-offset.X)),(int)((titleheight+(data.Count*rowheight))*ratio-offset.Y));
 					g.DrawLine(linepen,(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio-offset.X),-offset.Y,(int)((columnposgoaldifference+columnwidthgoaldifference)*ratio-offset.X),(int)((titleheight+(data.Count*rowheight))*ratio-offset.Y));
 						
-					test=4;
+					stage=4;
 					g.DrawString(texts.GetText(1),Font,textbrush,new RectangleF((columnpospts*ratio)+2-offset.X,-offset.Y,(columnwidthpts*ratio)-2,(titleheight*ratio)));
 					g.DrawString(texts.GetText(2),Font,textbrush,new RectangleF((columnposplayed*ratio)+2-offset.X,-offset.Y,(columnwidthplayed*ratio)-2,(titleheight*ratio)));
 					g.DrawString(texts.GetText(3),Font,textbrush,new RectangleF((columnposwon*ratio)+2-offset.X,-offset.Y,(columnwidthwon*ratio)-2,(titleheight*ratio)));
@@ -448,7 +448,7 @@ namespace FootballMonitor
 					g.FillRectangle(titlebrush,new Rectangle((int)((columnposteam*ratio)+1),-offset.Y,(int)((columnwidthteam*ratio)-1),(int)(titleheight*ratio)));
 					g.DrawString(texts.GetText(10),Font,textbrush,new RectangleF((int)((columnposteam*ratio)+2),(-offset.Y),(int)((columnwidthteam*ratio)-2),(int)(titleheight*ratio)));
 
-					test=5;
+					stage=5;
 					try 
 					{
 						if(data!=null)
@@ -457,24 +457,24 @@ namespace FootballMonitor
 							// Rows are drawn in list order. Row n's top is (12 + n*12)*ratio -
 							// offset.Y. A row with fewer than 10 fields throws, and the inner
 							// catch then stops the remaining rows.
-							foreach(string[] it in data)
+							foreach(string[] row in data)
 							{
-								g.DrawString(it[columnpts],Font,textbrush,new RectangleF((columnpospts*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthpts*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columnplayed],Font,maintextbrush,new RectangleF((columnposplayed*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthplayed*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columnwon],Font,maintextbrush,new RectangleF((columnposwon*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthwon*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columndrawn],Font,maintextbrush,new RectangleF((columnposdrawn*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthdrawn*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columnlost],Font,maintextbrush,new RectangleF((columnposlost*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthlost*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columngoalsfor],Font,maintextbrush,new RectangleF((columnposgoalsfor*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoalsfor*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columngoalsagainst],Font,maintextbrush,new RectangleF((columnposgoalsagainst*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoalsagainst*ratio)-2,(rowheight*ratio)));
-								g.DrawString(it[columngoaldifference],Font,maintextbrush,new RectangleF((columnposgoaldifference*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoaldifference*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnpts],Font,textbrush,new RectangleF((columnpospts*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthpts*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnplayed],Font,maintextbrush,new RectangleF((columnposplayed*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthplayed*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnwon],Font,maintextbrush,new RectangleF((columnposwon*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthwon*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columndrawn],Font,maintextbrush,new RectangleF((columnposdrawn*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthdrawn*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnlost],Font,maintextbrush,new RectangleF((columnposlost*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthlost*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columngoalsfor],Font,maintextbrush,new RectangleF((columnposgoalsfor*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoalsfor*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columngoalsagainst],Font,maintextbrush,new RectangleF((columnposgoalsagainst*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoalsagainst*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columngoaldifference],Font,maintextbrush,new RectangleF((columnposgoaldifference*ratio)+2-offset.X,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthgoaldifference*ratio)-2,(rowheight*ratio)));
 
 								// The fixed position and team cells are redrawn after the
 								// scrolling stats in the same row, so they mask any text that slid
 								// under them.
 								g.FillRectangle(titlebrush,new Rectangle((int)((columnpospos*ratio)+1),(int)(((titleheight+(count*rowheight))*ratio)-offset.Y+1),(int)((columnwidthpos*ratio)-1),(int)((rowheight*ratio)-1)));
-								g.DrawString(it[columnpos],Font,textbrush,new RectangleF((columnpospos*ratio)+2,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthpos*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnpos],Font,textbrush,new RectangleF((columnpospos*ratio)+2,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthpos*ratio)-2,(rowheight*ratio)));
 								g.FillRectangle(titlebrush,new Rectangle((int)((columnposteam*ratio)+1),(int)(((titleheight+(count*rowheight))*ratio)-offset.Y+1),(int)((columnwidthteam*ratio)-1),(int)((rowheight*ratio)-1)));
-								g.DrawString(it[columnteam],Font,textbrush,new RectangleF((columnposteam*ratio)+2,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthteam*ratio)-2,(rowheight*ratio)));
+								g.DrawString(row[columnteam],Font,textbrush,new RectangleF((columnposteam*ratio)+2,((titleheight+(count*rowheight))*ratio)-offset.Y,(columnwidthteam*ratio)-2,(rowheight*ratio)));
 
 								// The counter is incremented before drawing the separator, so the
 								// line falls on this row's bottom edge.
@@ -485,16 +485,16 @@ namespace FootballMonitor
 					} 
 					catch(Exception ex) 
 					{
-						MessageBox.Show(test+"\r"+ex.ToString());
+						MessageBox.Show(stage+"\r"+ex.ToString());
 					}
 
-					test=6;
+					stage=6;
 					NotifyPaintingComplete(SequentialPaintingToken,e);
 				}
 			} 
 			catch(Exception ex) 
 			{
-				MessageBox.Show(test+"\r\n"+ex.ToString());
+				MessageBox.Show(stage+"\r\n"+ex.ToString());
 			}
 		}
 
