@@ -13,7 +13,7 @@ namespace FootballMonitor
 {
 	public class frmTable : FMForm
 	{
-		private CLeagueControl txtLeague;
+		private CLeagueControl league;
 		private ButtonEx btnFixtures;
 		private MainMenu mainMenu1;
 		private MenuItem MIRefresh;
@@ -37,7 +37,7 @@ namespace FootballMonitor
 			btnFixtures.Text=this.texts.GetText(73);
 
 			path=Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			txtLeague.SetTexts(this.settings,this.texts);
+			league.SetTexts(this.settings,this.texts);
 
 			this.comp=comp;
 			if(this.comp.matchesurl=="") 
@@ -59,17 +59,17 @@ namespace FootballMonitor
 
 		private void InitializeComponent()
 		{
-			this.txtLeague = new FootballMonitor.CLeagueControl();
+			this.league = new FootballMonitor.CLeagueControl();
 			this.btnFixtures=new ButtonEx();
 			this.mainMenu1 = new MainMenu();
 			this.MIRefresh = new MenuItem();
 			// 
-			// txtLeague
+			// league
 			// 
-			this.txtLeague.Font = new Font("Tahoma", 6F);
-			this.txtLeague.Size = new Size(240, 272);
-			this.txtLeague.Text = "";
-			this.txtLeague.DoubleBufferEnabled = true;
+			this.league.Font = new Font("Tahoma", 6F);
+			this.league.Size = new Size(240, 272);
+			this.league.Text = "";
+			this.league.DoubleBufferEnabled = true;
 
 			// BUTTON
 			this.btnFixtures.Location = new Point(8, 152);
@@ -92,7 +92,7 @@ namespace FootballMonitor
 			// frmTable
 			// 
 			this.Controls.Add(this.btnFixtures);
-			this.Controls.Add(this.txtLeague);
+			this.Controls.Add(this.league);
 			this.Menu = this.mainMenu1;
 			this.Text = "League Table";
 			this.AutoScaleDimensions = new SizeF(96F, 96F);
@@ -147,7 +147,7 @@ namespace FootballMonitor
 						while(line!=null);
 					}
 					sr.Close();
-					txtLeague.Data = standings;
+					league.Data = standings;
 				}
 				else 
 				{
@@ -294,7 +294,7 @@ namespace FootballMonitor
 			}
 			// This runs even after a parse error, so the control shows any partial result, which
 			// is then cached.
-			txtLeague.Data = standings;
+			league.Data = standings;
 		}
 
 		/// <summary>
@@ -355,7 +355,7 @@ namespace FootballMonitor
 		{
 			// The button is pinned to the bottom, and the table fills the space above it.
 			btnFixtures.Location=new Point(8,Height-btnFixtures.Height);
-			txtLeague.Size=new Size(Width,Height-btnFixtures.Height);
+			league.Size=new Size(Width,Height-btnFixtures.Height);
 		}
 
 		private void frmTable_Closing(object sender, CancelEventArgs e) 
@@ -370,7 +370,7 @@ namespace FootballMonitor
 			string fl=path+"\\lg"+comp.number+".dat";
 			StreamWriter sw=new StreamWriter(fl);
 
-			System.Collections.ArrayList data=txtLeague.Data;
+			System.Collections.ArrayList data=league.Data;
 
 			foreach(string[] line in data) 
 			{

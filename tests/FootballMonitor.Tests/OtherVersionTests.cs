@@ -50,7 +50,7 @@ public class OtherVersionTests
         {
             // an error page leaves no table, and a drag over none shows no error
             Ui.Start(DialogResult.OK);
-            CLeagueControl none = Ui.Get<CLeagueControl>(new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts()), "txtLeague");
+            CLeagueControl none = Ui.Get<CLeagueControl>(new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts()), "league");
             Call(none, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 50, 50, 0));
             Call(none, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 50, 20, 0));
             Assert.Null(none.Data);
@@ -62,7 +62,7 @@ public class OtherVersionTests
             frmTable table = new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts());
             Show(table);
 
-            ArrayList rows = Ui.Get<CLeagueControl>(table, "txtLeague").Data;
+            ArrayList rows = Ui.Get<CLeagueControl>(table, "league").Data;
             Assert.Equal(new[] { "1", "Liverpool", "3", "2", "1", "0", "4", "2", "2", "7" }, ((string[])rows[0]).Take(10));
             Assert.Equal(new[] { "2", "Arsenal", "2", "1", "1", "0", "3", "2", "1", "4" }, ((string[])rows[1]).Take(10));
             Assert.StartsWith("1|Liverpool|3|2|1|0|4|2|2|7", Ui.Read("lg1.dat"));
@@ -70,14 +70,14 @@ public class OtherVersionTests
             // opened again, the cache is read and not the site
             site.pages.Clear();
             table = new frmTable(Settings(new ArrayList(), new ArrayList()), premier, Texts());
-            Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "txtLeague").Data.Cast<string[]>());
+            Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "league").Data.Cast<string[]>());
             Assert.Equal(2, site.asked.Count);
 
             // a refresh answered with an error page keeps the table and its cache
             string cache = Ui.Read("lg1.dat");
             Ui.Start(DialogResult.OK);
             table.Menu.MenuItems[0].PerformClick();
-            Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "txtLeague").Data.Cast<string[]>());
+            Assert.Equal(rows.Cast<string[]>(), Ui.Get<CLeagueControl>(table, "league").Data.Cast<string[]>());
             Assert.Equal(cache, Ui.Read("lg1.dat"));
             Assert.Equal(new[] { "ERROR RESPONSE\nNot found" }, Ui.messages);
         }
