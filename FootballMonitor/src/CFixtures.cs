@@ -182,13 +182,13 @@ namespace FootballMonitor
 		{
 			try
 			{
-				string[] data1=match.Split(new char[]{'|'});
+				string[] fields=match.Split(new char[]{'|'});
 
-				string date=data1[0];
-				string[] result=data1[3].Split(new char[]{'-'});
+				string date=fields[0];
+				string[] result=fields[3].Split(new char[]{'-'});
 
-				string hometeam=data1[1];
-				string awayteam=data1[2];
+				string hometeam=fields[1];
+				string awayteam=fields[2];
 
 				int homescore;
 				int awayscore;
@@ -224,7 +224,7 @@ namespace FootballMonitor
 				// scores.
 				sw.WriteLine(date+"|"+hometeam+"|"+awayteam+"|"+homescore+"|"+awayscore);		
 
-				CMatch m=new CMatch(DateTime.Parse(date),comp.name,hometeam,awayteam,Convert.ToInt32(homescore),Convert.ToInt32(awayscore));
+				CMatch m=new CMatch(DateTime.Parse(date),comp.name,hometeam,awayteam,homescore,awayscore);
 				matches.Add(m);
 			}
 			catch(Exception e)
