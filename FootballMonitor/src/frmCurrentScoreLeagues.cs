@@ -15,7 +15,7 @@ namespace FootballMonitor
         private Form upwindow;
         private bool usefile = false;
         private string path;
-        private int url;
+        private int page;
         private string mainurl = "http://m.flashscores.co.uk/soccer/";
         private string liveurl = "http://m.flashscores.co.uk/soccer/?s=2";
         private string resultsurl = "http://m.flashscores.co.uk/soccer/?s=3";
@@ -26,11 +26,11 @@ namespace FootballMonitor
         private MenuItem MIRefresh;
         private VScrollBar scroll;
 
-        public frmCurrentScoreLeagues(Form upwindow, int url)
+        public frmCurrentScoreLeagues(Form upwindow, int page)
         {
             this.InitializeComponent();
             this.upwindow = upwindow;
-            this.url = url;
+            this.page = page;
             this.path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             this.LoadWebsiteData();
@@ -80,16 +80,16 @@ namespace FootballMonitor
                     str = r.ReadToEnd();
                     r.Close();
                 }
-                else if (this.url == 0)
+                else if (this.page == 0)
                     str = OpenStream(this.mainurl);
-                else if (this.url == 1)
+                else if (this.page == 1)
                     str = OpenStream(this.liveurl);
-                else if (this.url == 2)
+                else if (this.page == 2)
                     str = OpenStream(this.resultsurl);
-                else if (this.url == 3)
+                else if (this.page == 3)
                     str = OpenStream(this.tomorrowurl);
 
-                // A url value outside 0..3 or a failed download leaves str null, so the list stays
+                // A page value outside 0..3 or a failed download leaves str null, so the list stays
                 // empty.
                 if (str != null)
                     this.ProcessWebsiteData(str);
@@ -334,7 +334,7 @@ namespace FootballMonitor
             Cursor.Current = Cursors.WaitCursor;
             // The button text is the competition name, and the whole match list goes with it so
             // the next form can pick that competition.
-            frmCurrentScores fcs = new frmCurrentScores(this, ((Button)sender).Text, matches, this.usefile, this.url);
+            frmCurrentScores fcs = new frmCurrentScores(this, ((Button)sender).Text, matches, this.usefile, this.page);
             fcs.ShowDialog();
             fcs.Dispose();
         }
@@ -362,7 +362,7 @@ namespace FootballMonitor
                 {
                     // On the results page a competition whose first match is postponed gets no
                     // button from that match.
-                    if (url != 2 || !cm.postponed)
+                    if (page != 2 || !cm.postponed)
                     {
                         btn = new Button();
                         btn.Location = new Point(10, ypos);

@@ -33,17 +33,17 @@ namespace FootballMonitor
         int uselog = 0;
 
         string comp;
-        int url;
+        int page;
 
         ArrayList watchteams = new ArrayList();
 
         // 0 = Main, 1 = Live, 
         // 2 = Yesterdays results, 3 = Tomorrows matches
         public frmCurrentScores(System.Windows.Forms.Form upwindow, string competition,
-                ArrayList matches, bool usefile, int url)
+                ArrayList matches, bool usefile, int page)
         {
             InitializeComponent();
-            this.url = url;
+            this.page = page;
 
             this.upwindow = upwindow;
             comp = competition;
@@ -118,7 +118,7 @@ namespace FootballMonitor
                 if (match.competition == comp)
                 {
                     // display unless on results page and match is postponed
-                    if (url != 2 || match.postponed == false)
+                    if (page != 2 || match.postponed == false)
                     {
 
                         // starting time
@@ -254,13 +254,13 @@ namespace FootballMonitor
                     
                 else
                 {
-                    if (url == 0 )
+                    if (page == 0 )
                         data = OpenStream(mainurl);
-                    else if (url == 1 )
+                    else if (page == 1 )
                         data = OpenStream(liveurl);
-                    else if (url == 2 )
+                    else if (page == 2 )
                         data = OpenStream(resultsurl);
-                    else if (url == 3 )
+                    else if (page == 3 )
                         data = OpenStream(tomorrowurl);
 
                 }
