@@ -114,7 +114,7 @@ namespace FootballMonitor
                 string strTemp;
                 string strTeams;
                 string strLink;
-                string[] homescore;
+                string[] teams;
                 string[] scores;
 
                 // Every kept match is marked as not found before the page is parsed again.
@@ -175,7 +175,7 @@ namespace FootballMonitor
                         strTeams = strTemp.Substring(pos, endpos - pos);
                         // Splits on every '-', so a team name containing a hyphen shifts the away
                         // name and drops its tail.
-                        homescore = strTeams.Split(new char[] { '-' });
+                        teams = strTeams.Split(new char[] { '-' });
                         pos = strTemp.IndexOf("</strong>", endpos);
                         strLink = strTemp.Substring((endpos + "<strong>".Length), pos - endpos - "<strong>".Length);
                         if (strLink != "" && strLink.Substring(0, 2) == @"<a") // get match details link
@@ -211,12 +211,12 @@ namespace FootballMonitor
                         // with the next row.
                         try
                         {
-                            CMatch cm = new CMatch(strTime, alltime, strCompetition, homescore[0], homescore[1], Convert.ToInt32(scores[0]), Convert.ToInt32(scores[1]), postponed, url);
+                            CMatch cm = new CMatch(strTime, alltime, strCompetition, teams[0], teams[1], Convert.ToInt32(scores[0]), Convert.ToInt32(scores[1]), postponed, url);
                             this.matches.Add(cm);
                         }
                         catch 
                         {
-                            MessageBox.Show("ProcessWebsiteData - " + strTime + "|" + string.Join("|", homescore) + "|" + string.Join("|", scores));
+                            MessageBox.Show("ProcessWebsiteData - " + strTime + "|" + string.Join("|", teams) + "|" + string.Join("|", scores));
                         }
                         // Continues after the "<br />" of this row; the loop ends only when
                         // "</div>" sits exactly at index.
