@@ -463,7 +463,7 @@ namespace FootballMonitor
 								// Two ellipses with a rectangle between them form a rounded bar.
 								backBuffer.FillEllipse(competitionbrush,0,ypos-2,ch,ch-2);
 								backBuffer.FillEllipse(competitionbrush,Width-scrollbarwidth-(ch)-2,ypos-2,ch,ch-2);
-								backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Convert.ToInt32(Width-scrollbarwidth-(ch))-1,ch));
+								backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Width-scrollbarwidth-ch-1,ch));
 
 								SizeF csize=backBuffer.MeasureString(match.competition,h);
 								int x=(int)(Width-scrollbarwidth-csize.Width)/2;
@@ -483,7 +483,7 @@ namespace FootballMonitor
 
 								backBuffer.FillEllipse(competitionbrush,0,ypos-2,ch,ch-2);
 								backBuffer.FillEllipse(competitionbrush,Width-scrollbarwidth-(ch)-2,ypos-2,ch,ch-2);
-								backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Convert.ToInt32(Width-scrollbarwidth-(ch))-1,ch));
+								backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Width-scrollbarwidth-ch-1,ch));
 
 								int x=(int)(Width-scrollbarwidth-csize.Width)/2;
 								backBuffer.DrawString(match.date.ToLongDateString(),headerfont,competitiontextBrush,new Rectangle(x,ypos,(int)(csize.Width),ch));
@@ -577,7 +577,7 @@ namespace FootballMonitor
 
 				backBuffer.FillEllipse(competitionbrush,0,ypos-2,ch,ch-2);
 				backBuffer.FillEllipse(competitionbrush,Width-scrollbarwidth-(ch)-2,ypos-2,ch,ch-2);
-				backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Convert.ToInt32(Width-scrollbarwidth-(ch))-1,ch));
+				backBuffer.FillRectangle(competitionbrush,new Rectangle(ch/2,ypos-2,Width-scrollbarwidth-ch-1,ch));
 
 				SizeF csize=backBuffer.MeasureString(texts.GetText(75),h);
 				int x=(int)(Width-scrollbarwidth-csize.Width)/2;
