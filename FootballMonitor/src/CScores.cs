@@ -78,8 +78,6 @@ namespace FootballMonitor
 		/// </summary>
 		public CScores()
 		{
-			string exepath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-
 			SequentialPaintingToken = RegisterSequentialPainting();
 
 			animationTimer = new Timer();

@@ -558,7 +558,7 @@ namespace FootballMonitor
                     next = Process32Next(handle, lppe);
                 }
 
-                int r = CloseToolhelp32Snapshot(handle);
+                CloseToolhelp32Snapshot(handle);
 
             }
             else
@@ -605,7 +605,7 @@ namespace FootballMonitor
                     next = Process32Next(handle, lppe);
                 }
 
-                int r = CloseToolhelp32Snapshot(handle);
+                CloseToolhelp32Snapshot(handle);
 
             }
 

@@ -105,10 +105,7 @@ namespace FootballMonitor
             int y = 10;
             int yspacing = 5;
             int height = 20;
-            int count = 0;
             int x = 10;
-
-            string current_league; 
 
             foreach (CMatch match in matches)
             {
@@ -190,8 +187,6 @@ namespace FootballMonitor
                             pnlLeagues.Controls.Add(detail);
                         }
                         y = y + height + yspacing;
-                        current_league = match.competition;
-                        count++;
                     }
                 }
             }
