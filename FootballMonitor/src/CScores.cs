@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Reflection;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
